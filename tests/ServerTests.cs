@@ -75,6 +75,28 @@ namespace tests
         }
 
         [Fact]
+        public void SavedPlayerKeepsMoneyAfterNewPlayerRewritesIndentedFile()
+        {
+            string folder = NewFolder(@"{
+    ""player"": [
+        {
+            ""identifier"": ""aaa"",
+            ""money"": 1234.5
+        },
+        {
+            ""identifier"": ""ccc"",
+            ""money"": 10
+        }
+    ]
+}");
+            GetData(folder, new Player("Bob", "license:bbb"));
+
+            string output = GetData(folder, new Player("Ann", "license:aaa"));
+
+            Assert.Contains("TriggerClientEvent: Client:LoadData to Ann (1234.5)", output);
+        }
+
+        [Fact]
         public void PlayerBesideInvalidJsonIsTreatedAsNew()
         {
             string folder = NewFolder("{\"player\": [");
