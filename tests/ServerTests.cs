@@ -11,8 +11,8 @@ namespace tests
     public class ServerTests
     {
         /// <summary>
-        /// In a new empty folder standing for the resource's, with the given save.json if any,
-        /// the player sends Server:GetData through the game server's delivery to a new Server.
+        /// In the given folder, standing for the resource's, the player sends Server:GetData
+        /// through the game server's delivery to a new Server.
         /// Returns what the console showed.
         /// </summary>
         static string GetData(string folder, Player player)
