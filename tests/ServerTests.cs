@@ -97,14 +97,30 @@ namespace tests
         }
 
         [Fact]
-        public void PlayerBesideInvalidJsonIsTreatedAsNew()
+        public void PlayerBesideInvalidJsonIsSent5000AndFileIsKept()
         {
-            string folder = NewFolder("{\"player\": [");
+            string invalid = "{\"player\":[{\"identifier\":\"ccc\",\"money\":10}]";
+            string folder = NewFolder(invalid);
 
             string output = GetData(folder, new Player("Ann", "license:aaa"));
 
             Assert.Contains("TriggerClientEvent: Client:LoadData to Ann (5000)", output);
-            Assert.Equal("aaa", (string)Saved(folder)[0]["identifier"]);
+            Assert.Equal(invalid, File.ReadAllText(Path.Combine(folder, "save.json")));
+        }
+
+        [Fact]
+        public void SaveFileThatCannotBeReadIsKept()
+        {
+            string saved = "{\"player\":[{\"identifier\":\"aaa\",\"money\":1234.5}]}";
+            string folder = NewFolder(saved);
+            string file = Path.Combine(folder, "save.json");
+
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                GetData(folder, new Player("Bob", "license:bbb"));
+            }
+
+            Assert.Equal(saved, File.ReadAllText(file));
         }
     }
 }
